@@ -42,6 +42,7 @@ public class GameManager : MonoBehaviour
     void Start()
     {
         PoliceSpawn = GameObject.FindGameObjectWithTag("PoliceSpawn").transform;
+        StartCoroutine(SetupPhaseCountdown());
     }
 
     public IEnumerator SetupPhaseCountdown()

@@ -167,4 +167,39 @@ public class GameTests : IDisposable
         Assert.True(Tagged("Title").transform.localScale == new Vector3(scale, scale, scale));
         Assert.NotEqual(1f, scale);
     }
+
+    [Fact]
+    public void RoundRunsFromSetupThroughHideAndIntermissionToSeekAndTheEscape()
+    {
+        Program.Begin(1);
+        float start = Time.time;
+        GameManager manager = Tagged("GameController").GetComponent<GameManager>();
+        Tagged("Corpse").GetComponent<Collider>().enabled = false;
+        Assert.InRange(Until(() => manager.currentGameState == GameManager.GameState.Hide) - start, 4.95f, 5.05f);
+        Assert.True(manager.playerCanControl);
+        Program.Play("");
+        Assert.Equal("10", manager.timerText.text);
+        Assert.InRange(Until(() => manager.infoText.text == "The detective is coming...") - start, 14.95f, 15.1f);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Detective"));
+        Assert.InRange(Until(() => manager.currentGameState == GameManager.GameState.Seek) - start, 17.95f, 18.15f);
+        GameObject detective = Assert.Single(GameObject.FindGameObjectsWithTag("Detective"));
+        Assert.True(detective.transform.position == Tagged("PoliceSpawn").transform.position);
+        Assert.InRange(Until(() => Scene != "Game") - start, 37.9f, 38.2f);
+        Assert.Equal("Escaped", Scene);
+    }
+
+    [Fact]
+    public void DetectiveFoundBodyLosesOnlyDuringSeek()
+    {
+        Program.Begin(1);
+        Program.Play("");
+        GameManager manager = Tagged("GameController").GetComponent<GameManager>();
+        manager.DetectiveFoundBody();
+        Program.Play("");
+        Assert.Equal("Game", Scene);
+        manager.currentGameState = GameManager.GameState.Seek;
+        manager.DetectiveFoundBody();
+        Program.Play("");
+        Assert.Equal("Caught", Scene);
+    }
 }
