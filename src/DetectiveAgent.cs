@@ -43,7 +43,7 @@ public class DetectiveAgent : MonoBehaviour
 
         AllHidingSpots = GameObject.FindGameObjectsWithTag("HidingSpot");
 
-        AIState = 0;
+        AIState = 1;
 
         searchTargetLocation = GetBodyLocation();
         walkTarget = GetRandomLocation(searchRadius, searchTargetLocation);
@@ -298,7 +298,7 @@ public class DetectiveAgent : MonoBehaviour
                 AIState = 1;
             }
         }
-        if (AIState != 5 || AIState != 0)
+        if (AIState != 5 && AIState != 0)
         {
             RaycastHit raycastHit;
             // Body sighting rays aim at searchTargetLocation, the position set at spawn, not at

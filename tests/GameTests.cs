@@ -38,6 +38,17 @@ public class GameTests : IDisposable
         return Time.time;
     }
 
+    static int Count(string text, string line) => text.Split(line).Length - 1;
+
+    /// <summary>Plays the round until Seek has begun, and the frame in which the detective starts.</summary>
+    static DetectiveAgent Seek()
+    {
+        GameManager manager = Tagged("GameController").GetComponent<GameManager>();
+        Until(() => manager.currentGameState == GameManager.GameState.Seek);
+        Program.Play("");
+        return Tagged("Detective").GetComponent<DetectiveAgent>();
+    }
+
     [Fact]
     public void SwapSceneClicksBetweenTitleAndGameAndEscapeQuits()
     {
@@ -201,5 +212,69 @@ public class GameTests : IDisposable
         manager.DetectiveFoundBody();
         Program.Play("");
         Assert.Equal("Caught", Scene);
+    }
+
+    [Fact]
+    public void DetectivePatrolsWithinSearchRadiusAndInspectsAVisibleHidingSpot()
+    {
+        Program.Begin(1);
+        UnityEngine.Random.InitState(1);
+        Tagged("Corpse").GetComponent<Collider>().enabled = false;
+        DetectiveAgent detective = Seek();
+        List<Vector3> targets = new List<Vector3>();
+        Until(() =>
+        {
+            if (!targets.Contains(detective.walkTarget))
+            {
+                targets.Add(detective.walkTarget);
+            }
+            return targets.Count > 2 && printed.ToString().Contains("Nothing there this time");
+        });
+        Assert.All(targets, t => Assert.True(Vector3.Distance(t, detective.searchTargetLocation) <= detective.searchRadius));
+        string log = printed.ToString();
+        int curious = log.IndexOf("Hmm, curious...");
+        Assert.InRange(log.IndexOf("Bonk", curious), curious, log.IndexOf("Nothing there this time"));
+        Assert.Equal(1, detective.AIState);
+    }
+
+    [Fact]
+    public void EachNewPieceOfEvidenceHalvesTheSearchRadiusOnce()
+    {
+        Program.Begin(1);
+        Tagged("Corpse").GetComponent<Collider>().enabled = false;
+        DetectiveAgent detective = Seek();
+        GameObject blood = Tagged("Player").GetComponent<CharacterMovement>().blood;
+        foreach (float radius in new[] { 6f, 3f })
+        {
+            UnityEngine.Object.Instantiate(blood).transform.position = detective.transform.position;
+            Program.Play("*3");
+            Assert.Equal(radius, detective.searchRadius);
+        }
+        GameObject stain = new GameObject("Stain") { tag = "Evidence" };
+        stain.AddComponent<Collider>().isTrigger = true;
+        stain.transform.position = detective.transform.position;
+        Program.Play("*3");
+        Assert.Equal(3f, detective.searchRadius);
+        Assert.Contains("GameObject Stain needs EvidenceScript to be discovered by detective!", printed.ToString());
+    }
+
+    [Fact]
+    public void DetectiveFindsACorpseInTheOpenOnce()
+    {
+        Program.Begin(1);
+        Tagged("Player").transform.position = new Vector3(6, 0, 0);
+        Until(() => Scene != "Game");
+        Assert.Equal("Caught", Scene);
+        Assert.Equal(1, Count(printed.ToString(), "THERE'S A BODY! AAAAAA!"));
+
+        printed.GetStringBuilder().Clear();
+        Program.Begin(1);
+        Tagged("Player").transform.position = new Vector3(6, 0, 0);
+        GameManager manager = Tagged("GameController").GetComponent<GameManager>();
+        Until(() => manager.currentGameState == GameManager.GameState.Seek);
+        manager.currentGameState = GameManager.GameState.End;
+        Program.Play("*50");
+        Assert.Equal(5, Tagged("Detective").GetComponent<DetectiveAgent>().AIState);
+        Assert.Equal(1, Count(printed.ToString(), "THERE'S A BODY! AAAAAA!"));
     }
 }
