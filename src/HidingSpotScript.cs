@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Flag read by the detective when it inspects this spot; hasBody must be set by other objects.
+/// Flag read by the detective when it inspects this spot; hasBody is set while a collider tagged
+/// Corpse is inside this spot's trigger.
 /// </summary>
 public class HidingSpotScript : MonoBehaviour
 {
@@ -15,5 +16,21 @@ public class HidingSpotScript : MonoBehaviour
     void Start()
     {
         
+    }
+
+    void OnTriggerEnter(Collider other)
+    {
+        if (other.CompareTag("Corpse"))
+        {
+            hasBody = true;
+        }
+    }
+
+    void OnTriggerExit(Collider other)
+    {
+        if (other.CompareTag("Corpse"))
+        {
+            hasBody = false;
+        }
     }
 }

@@ -277,4 +277,21 @@ public class GameTests : IDisposable
         Assert.Equal(5, Tagged("Detective").GetComponent<DetectiveAgent>().AIState);
         Assert.Equal(1, Count(printed.ToString(), "THERE'S A BODY! AAAAAA!"));
     }
+
+    [Fact]
+    public void CorpseThrownIntoAHidingSpotIsFoundWhenTheDetectiveInspectsIt()
+    {
+        Program.Begin(1);
+        UnityEngine.Random.InitState(4);
+        HidingSpotScript dumpster = GameObject.FindGameObjectsWithTag("HidingSpot")[0].GetComponent<HidingSpotScript>();
+        foreach (string line in new[] { "left", "right *55", "*150", "", "left", "*20", "x=180", "right *60" })
+        {
+            Program.Play(line);
+        }
+        Assert.True(dumpster.hasBody);
+        Until(() => Scene != "Game");
+        Assert.Equal("Caught", Scene);
+        Assert.Contains("Bonk\nTHERE'S A BODY! AAAAAA!\n", printed.ToString());
+        Assert.Equal(1, Count(printed.ToString(), "THERE'S A BODY! AAAAAA!"));
+    }
 }
