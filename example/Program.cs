@@ -33,6 +33,7 @@ public static class Program
             ("Escaped", () => Make("Card", 0, 0, 0).AddComponent<SwapScene>()),
         };
         Application.isPlaying = true;
+        Input.Set(new bool[4], 0, 0);
         SceneManager.LoadScene(scene);
         Engine.LoadPending();
     }
