@@ -57,8 +57,7 @@ namespace UnityEngine
         internal GameObject Copy(Transform parent)
         {
             GameObject copy = new GameObject(name) { tag = tag };
-            copy.transform.parent = parent;
-            parent?.children.Add(copy.transform);
+            copy.transform.SetParent(parent);
             copy.transform.localPosition = transform.localPosition;
             copy.transform.localRotation = transform.localRotation;
             copy.transform.localScale = transform.localScale;
@@ -499,9 +498,10 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<Collider> Colliders() => objects.SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+        /// <summary>The components of type T in the scene, as they are now.</summary>
+        internal static List<T> All<T>() => objects.SelectMany(o => o.components.OfType<T>()).ToList();
 
-        static List<MonoBehaviour> Behaviours() => objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
+        internal static List<Collider> Colliders() => All<Collider>().FindAll(c => c.enabled);
 
         /// <summary>Tells the behaviours of both objects that the pair of colliders touches.</summary>
         static void Touch(Collider a, Collider b, string message)
@@ -519,15 +519,15 @@ namespace UnityEngine
         public static void Frame()
         {
             float step = Time.deltaTime;
-            foreach (MonoBehaviour behaviour in Behaviours().Where(b => !b.started))
+            foreach (MonoBehaviour behaviour in All<MonoBehaviour>().Where(b => !b.started))
             {
                 behaviour.started = true;
                 behaviour.Send("Start");
             }
-            Behaviours().ForEach(b => b.Send("FixedUpdate"));
+            All<MonoBehaviour>().ForEach(b => b.Send("FixedUpdate"));
 
             // Bodies move from where they were, so a parent's motion does not carry them.
-            List<Rigidbody> bodies = objects.Select(o => o.Get<Rigidbody>()).Where(b => b != null && !b.isKinematic).OrderBy(b => Depth(b.transform)).ToList();
+            List<Rigidbody> bodies = All<Rigidbody>().Where(b => !b.isKinematic).OrderBy(b => Depth(b.transform)).ToList();
             List<Vector3> starts = bodies.Select(b => b.transform.position).ToList();
             for (int i = 0; i < bodies.Count; i++)
             {
@@ -545,7 +545,7 @@ namespace UnityEngine
                 }
                 body.transform.position = moved;
             }
-            foreach (AI.NavMeshAgent agent in objects.Select(o => o.Get<AI.NavMeshAgent>()).Where(a => a != null))
+            foreach (AI.NavMeshAgent agent in All<AI.NavMeshAgent>())
             {
                 agent.Walk(step);
             }
@@ -578,7 +578,7 @@ namespace UnityEngine
             }
             touching = now;
 
-            Behaviours().ForEach(b => b.Send("Update"));
+            All<MonoBehaviour>().ForEach(b => b.Send("Update"));
             foreach ((double due, IEnumerator routine) in waiting.Where(w => w.due <= Time.now + 1e-6).ToList())
             {
                 waiting.Remove((due, routine));
