@@ -159,6 +159,7 @@ public class CharacterMovement : MonoBehaviour
                 animationController.SetBool("hasPackage", false);
                 animationController.SetBool("hasTool", false);
 
+                item.transform.SetParent(null);
                 item = null;
 
                 if (hasPackage == true)

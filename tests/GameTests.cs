@@ -119,6 +119,7 @@ public class GameTests : IDisposable
         Vector3 look = player.transform.Find("CameraDolly/CameraPivot/CharacterCamera").forward;
         Assert.False(corpseBody.isKinematic);
         Assert.True(corpse.GetComponent<Collider>().enabled);
+        Assert.Null(corpse.transform.parent);
         Assert.True(corpseBody.velocity == look);
         Assert.InRange(player.GetComponent<CharacterMovement>().actionCooldown, 4.9f, 5f);
 
