@@ -166,6 +166,7 @@ public class CharacterMovement : MonoBehaviour
                 {
                     hasPackage = false;
                 }
+                hasTool = false;
 
                 Debug.Log("Yeeted");
             }
@@ -235,7 +236,8 @@ public class CharacterMovement : MonoBehaviour
                 other.transform.position = tool.transform.position;
                 other.transform.rotation = tool.transform.rotation;
 
-                animationController.SetBool("hasPackage", true);
+                animationController.SetBool("hasTool", true);
+                hasTool = true;
 
                 Debug.Log("I has a tool");
 
