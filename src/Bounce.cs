@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public class Bounce : MonoBehaviour
 {
-    float meh = 1f;
+    float scale = 1f;
     void Update()
     {
-        meh = 1f + Mathf.Sin(Time.time) * 0.1f; //change scale over time
-        this.transform.localScale = new Vector3(meh, meh, meh);
+        scale = 1f + Mathf.Sin(Time.time) * 0.1f; //change scale over time
+        this.transform.localScale = new Vector3(scale, scale, scale);
     }
 }
