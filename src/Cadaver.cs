@@ -5,23 +5,23 @@ using UnityEngine;
 /// </summary>
 public class Cadaver : MonoBehaviour
 {
-    Renderer myMaterial;
+    Renderer myRenderer;
     Animator myStates;
 
     // Start is called before the first frame update
     void Start()
     {
-        myMaterial = this.gameObject.GetComponent<Renderer>();
+        myRenderer = this.gameObject.GetComponent<Renderer>();
         myStates = this.gameObject.GetComponent<Animator>();
 
-        myMaterial.material.SetColor("_Color", Color.white);
+        myRenderer.material.SetColor("_Color", Color.white);
     }
 
     public void Burn()
     {
         // Burnt look is a fixed dark brown tint on this renderer's own material instance; Unburn
         // restores the white set in Start.
-        myMaterial.material.SetColor("_Color", new Vector4(0.4f, 0.16f, 0.05f, 1f));
+        myRenderer.material.SetColor("_Color", new Vector4(0.4f, 0.16f, 0.05f, 1f));
     }
 
     public void Chop()
@@ -36,6 +36,6 @@ public class Cadaver : MonoBehaviour
 
     public void Unburn()
     {
-        myMaterial.material.SetColor("_Color", Color.white);
+        myRenderer.material.SetColor("_Color", Color.white);
     }
 }
