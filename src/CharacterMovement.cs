@@ -16,7 +16,7 @@ public class CharacterMovement : MonoBehaviour
     float tiltValue;
 
     Animator animationController;
-    bool speed = false;
+    bool hasSpeed = false;
     float animationSpeed;
 
     Transform package;
@@ -30,7 +30,7 @@ public class CharacterMovement : MonoBehaviour
     public float bleedChance = 0.005f;
 
     GameObject item;
-    GameObject myDoing;
+    GameObject thrownItem;
 
     public GameObject blood;
 
@@ -65,23 +65,23 @@ public class CharacterMovement : MonoBehaviour
 
         if (characterRigidbody.velocity.magnitude > 0)
         {
-            speed = true;
-            animationController.SetBool("hasSpeed", speed);
+            hasSpeed = true;
+            animationController.SetBool("hasSpeed", hasSpeed);
         }
         // Hysteresis: walking starts at any motion but stops only below 1 unit per second, so tiny
         // drift does not flicker the animation.
-        if (speed == true)
+        if (hasSpeed == true)
         {
             if (characterRigidbody.velocity.magnitude < 1)
             {
-                speed = false;
-                animationController.SetBool("hasSpeed", speed);
+                hasSpeed = false;
+                animationController.SetBool("hasSpeed", hasSpeed);
             }
         }
 
         // Animation playback scales with speed only above 5 units per second; for example 10 gives
         // 2x, while anything slower plays at normal rate.
-        animationSpeed = (float)(characterRigidbody.velocity.magnitude) * 0.2f;
+        animationSpeed = characterRigidbody.velocity.magnitude * 0.2f;
         if (animationSpeed > 1)
         {
             animationController.speed = animationSpeed;
@@ -143,9 +143,9 @@ public class CharacterMovement : MonoBehaviour
                 // Throwing sets a 5 second cooldown, longer than the 1 second after a pickup, so a
                 // thrown item cannot be grabbed straight back.
                 actionCooldown = 5f;
-                // myDoing remembers the thrown item so collisions with the player can be ignored
+                // thrownItem is remembered so collisions with the player can be ignored
                 // until it has left contact.
-                myDoing = item; //Workaround to avoid collision with own colliders
+                thrownItem = item; //Workaround to avoid collision with own colliders
                 Rigidbody rb = item.GetComponent<Rigidbody>();
                 item.GetComponent<Collider>().enabled = true;
                 rb.WakeUp();
@@ -248,16 +248,16 @@ public class CharacterMovement : MonoBehaviour
     private void OnCollisionStay(Collision collision)
     {
         // Matched by name, so any object sharing the thrown item's name is also ignored.
-        if (myDoing && collision.transform.gameObject.name == myDoing.transform.gameObject.name)
+        if (thrownItem && collision.transform.gameObject.name == thrownItem.transform.gameObject.name)
         {
             Physics.IgnoreCollision(collision.transform.GetComponent<Collider>(), this.gameObject.transform.GetComponent<Collider>());
         }
     }
     void OnCollisionExit(Collision collision)
     {
-        if (myDoing && (collision.gameObject.name == myDoing.gameObject.name))
+        if (thrownItem && (collision.gameObject.name == thrownItem.gameObject.name))
         {
-            myDoing = null;
+            thrownItem = null;
         }
     }
 }
