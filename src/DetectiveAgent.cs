@@ -71,11 +71,11 @@ public class DetectiveAgent : MonoBehaviour
         Vector3 newLocation = Vector3.zero;
 
         //Create Vector3 by adding a random radius (Vector3)
-        Vector3 searchRadii = Random.insideUnitSphere * radius + searchTargetLocation;
+        Vector3 randomPoint = Random.insideUnitSphere * radius + searchTargetLocation;
 
         // Area mask 1 limits sampling to the first NavMesh area; if no point is found within
         // radius, Vector3.zero is returned.
-        if (NavMesh.SamplePosition(searchRadii, out hit, radius, 1))
+        if (NavMesh.SamplePosition(randomPoint, out hit, radius, 1))
         {
             newLocation = hit.position;
         }
@@ -89,8 +89,7 @@ public class DetectiveAgent : MonoBehaviour
 
         foreach (GameObject GObj in GameObjects)
         {
-            Transform foundGameObjectTransform = GObj.transform;
-            if (Vector3.Distance(location, foundGameObjectTransform.position) <= radius)
+            if (Vector3.Distance(location, GObj.transform.position) <= radius)
             {
                 objsInArea.Add(GObj);
             }
@@ -116,8 +115,6 @@ public class DetectiveAgent : MonoBehaviour
             // a HidingSpot.
             GameObject chosenObj = GameObjects[Random.Range(0, GameObjects.Length)];
 
-            Transform objTransform = chosenObj.transform;
-
             Vector3 direction = chosenObj.transform.position - this.transform.position;
 
             Debug.DrawRay(this.transform.position, direction, Color.red, 3f);
@@ -129,7 +126,7 @@ public class DetectiveAgent : MonoBehaviour
                 if (hit.transform.gameObject.CompareTag("HidingSpot"))
                 {
                     Debug.Log("Hmm, curious...");
-                    return objTransform;
+                    return chosenObj.transform;
                 }
                 else
                 {
@@ -241,12 +238,9 @@ public class DetectiveAgent : MonoBehaviour
         {
             if (Vector3.Distance(this.transform.position, searchTargetLocation) <= searchRadius)
             {
-                if (Vector3.Distance(this.transform.position, searchTargetLocation) <= searchRadius)
+                if (curious)
                 {
-                    if (curious)
-                    {
-                        AIState = 2;
-                    }
+                    AIState = 2;
                 }
             }
 
