@@ -73,7 +73,7 @@ public class GameManager : MonoBehaviour
         SceneManager.LoadScene(3);
     }
 
-    public IEnumerator IntermissionCoutdown()
+    public IEnumerator IntermissionCountdown()
     {
         infoText.text = "The detective is coming...";
         yield return new WaitForSeconds(3);
@@ -119,7 +119,7 @@ public class GameManager : MonoBehaviour
                     if (timeRemaining <= 0)
                     {
                         playerCanControl = false;
-                        StartCoroutine(IntermissionCoutdown());
+                        StartCoroutine(IntermissionCountdown());
                     }
                 }
                 break;
